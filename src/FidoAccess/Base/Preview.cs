@@ -47,7 +47,7 @@ namespace FidoAccess.Base
                 }
                 else if (!Line.StartsWith('\x01'))
                 {
-                    Text += Line.TrimStart('\n') + "\n";
+                    Text += Line + "\n";
                 }
             }
             // Drop the line that joins the kludges to the text.
