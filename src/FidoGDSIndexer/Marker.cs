@@ -45,7 +45,9 @@ namespace SquishIndexer
 
         public void Register(DateTime Date, String From, String MessageID, Byte[] Hash)
         {
-            Table.Rows.Add(new Object[] { Date, From, MessageID, Convert.ToBase64String(Hash) });
+            // Register a message once.
+            if (Verify(Date, From, MessageID, Hash))
+                Table.Rows.Add(new Object[] { Date, From, MessageID, Convert.ToBase64String(Hash) });
         }
 
         /// <summary>

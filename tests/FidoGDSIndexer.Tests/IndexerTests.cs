@@ -146,6 +146,9 @@ namespace SquishIndexer.Tests
             // A message added since is indexed on the next run.
             WriteMsg(Path.Combine(Folder, "net"), 3, "Five");
             Assert.Contains("1 messages indexed.", Run("-execute"));
+            // A message twice in a base does not stop the rest of its area.
+            WriteSquish(Path.Combine(Folder, "echo"), "One", "Two", "Two", "Six");
+            Assert.Contains("1 messages indexed.", Run("-execute"));
         }
 
         [Fact]
