@@ -19,7 +19,7 @@ namespace SquishIndexer
 
         private String DataFile;
         private IndexerHelper Helper;
-        private Marker Marker1, Marker2;
+        private Marker PreviousMarker, CurrentMarker;
 
         #endregion
         #region Constructor
@@ -32,8 +32,8 @@ namespace SquishIndexer
             // Create a new indexer helper.
             Helper = new IndexerHelper(GUID);
             // Create a new message markers.
-            Marker1 = new Marker();
-            Marker2 = new Marker();
+            PreviousMarker = new Marker();
+            CurrentMarker = new Marker();
             // Get a messages data file path.
             DataFile = Environment.ExpandEnvironmentVariables(ConfigurationManager.AppSettings["DataFile"]);
         }
@@ -91,7 +91,7 @@ namespace SquishIndexer
                 // Get a message base areas.
                 FidoAreaCollection Areas = Config.GetConfiguration().GetAreas();
                 // Load a previous message markers.
-                Marker1.Load(DataFile);
+                PreviousMarker.Load(DataFile);
                 // Indexed messages count.
                 Int32 Count = 0;
                 // Scan each area.
@@ -103,7 +103,7 @@ namespace SquishIndexer
                     Count += ScanArea(Area);
                 }
                 // Save a message markers.
-                Marker2.Save(DataFile);
+                CurrentMarker.Save(DataFile);
                 Console.WriteLine("{0} messages indexed.", Count);
             }
             catch (Exception Fail)
@@ -127,7 +127,7 @@ namespace SquishIndexer
                 foreach (Preview Preview in Area.Previews)
                 {
                     // Verify message presence.
-                    if (Marker1.Verify(Preview.Date, Preview.From, Preview.MessageID, Preview.ComputeHash()))
+                    if (PreviousMarker.Verify(Preview.Date, Preview.From, Preview.MessageID, Preview.ComputeHash()))
                     {
                         // Create an event.
                         GoogleDesktopAPILib.IGoogleDesktopEvent Event = Helper.CreateEvent("Google.Desktop.Email");
@@ -144,7 +144,7 @@ namespace SquishIndexer
                         Count += 1;
                     }
                     // Regiser message.
-                    Marker2.Register(Preview.Date, Preview.From, Preview.MessageID, Preview.ComputeHash());
+                    CurrentMarker.Register(Preview.Date, Preview.From, Preview.MessageID, Preview.ComputeHash());
                 }
             }
             catch (System.Runtime.InteropServices.COMException Fail)
