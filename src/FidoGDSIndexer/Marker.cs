@@ -14,7 +14,6 @@ namespace SquishIndexer
         #endregion
         #region Private Members
 
-        private string Path;
         private DataSet Set;
 
         #endregion
@@ -22,8 +21,6 @@ namespace SquishIndexer
 
         public Marker()
         {
-            // Save file path.
-            Path = Path;
             // Create a data set.
             Set = new DataSet("Marker");
             // Create messages table.
